@@ -1,0 +1,88 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.SqlClient;
+using System.Linq;
+using System.Web;
+using System.Web.Script.Serialization;
+using MvcApplication1.Models;
+
+namespace MvcApplication1.DateHandle
+{
+    /// <summary>
+    /// SelectData 的摘要说明
+    /// </summary>
+    public class ViewData : IHttpHandler 
+    {
+        public void ProcessRequest(HttpContext context)
+        {
+            SQLHelper<Task> sqlhelper = new SQLHelper<Task>();
+            string sqlStr = "SELECT * FROM Task";
+            var model = sqlhelper.GetData(sqlStr);
+            var jsonSerialize = new JavaScriptSerializer();
+            List<Dictionary<string, object>> kcList = new List<Dictionary<string, object>>();
+            if (model != null) {
+                foreach (var kc in model)
+                {
+                    var dict = new Dictionary<string, object>();
+                    dict.Add("id", kc.ID);
+                    dict.Add("title", kc.Name);
+                    dict.Add("start", ReturnDate(kc.StartDate));
+                    dict.Add("end", ReturnDate(kc.EndDate));
+                    dict.Add("fullname", kc.Name);
+                    dict.Add("allDay", false);
+                    kcList.Add(dict);
+                }
+           }
+
+            context.Response.Write(jsonSerialize.Serialize(kcList));
+        }
+
+        //处理时间样式
+        private string ReturnDate(DateTime? date) 
+        {
+            string dateStr = string.Empty;
+            string dateConvert = Convert.ToString(date);
+            string[] dateNode = dateConvert.Split(' ');
+
+            string[] dayNode = new string[5] {
+                dateNode[0].Split('/')[0],
+                "-",
+                AddZero(dateNode[0].Split('/')[1]),
+                "-",
+                AddZero(dateNode[0].Split('/')[2])
+            };
+
+            string day = string.Concat(dayNode);
+
+            string[] minNode = new string[5]{
+                AddZero(dateNode[1].Split(':')[0]),
+                ":",
+                AddZero(dateNode[1].Split(':')[1]),
+                ":",
+                AddZero(dateNode[1].Split(':')[2])
+            };
+
+            string min = string.Concat(minNode);
+            dateStr = day + 'T' + min;
+
+
+            return dateStr;
+        }
+
+        //补0
+        private string AddZero(string str) 
+        {
+            if (str.Length == 1)
+                 return "0"+ str;
+            else
+                return str;
+        }
+
+        public bool IsReusable {
+            get {
+                return false;
+            }
+        }
+    }
+}
