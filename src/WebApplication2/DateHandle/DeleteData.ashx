@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="DeleteData.ashx.cs" Class="MvcApplication1.DateHandle.DeleteData" %>

@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="UpdateData.ashx.cs" Class="MvcApplication1.DateHandle.UpdateData" %>
