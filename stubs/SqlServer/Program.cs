@@ -80,7 +80,7 @@ namespace SqlServer
                         Send(stream, reply.ToArray());
                     }
                 }
-                catch (Exception ex) when (ex is IOException || ex is EndOfStreamException)
+                catch (IOException)
                 {
                 }
             }
