@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
+using System.Globalization;
 using System.Linq;
 using System.Web;
 using System.Web.Script.Serialization;
@@ -42,7 +43,7 @@ namespace MvcApplication1.DateHandle
         private string ReturnDate(DateTime? date) 
         {
             string dateStr = string.Empty;
-            string dateConvert = Convert.ToString(date);
+            string dateConvert = string.Format(CultureInfo.InvariantCulture, "{0:yyyy/M/d H:mm:ss}", date);
             string[] dateNode = dateConvert.Split(' ');
 
             string[] dayNode = new string[5] {
