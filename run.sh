@@ -5,11 +5,11 @@
 # that it started and exits with the command's status.
 set -eu
 cd "$(dirname "$0")"
-dotnet build src/WebApplication2
+dotnet build src/MvcApplication1
 dotnet build stubs/SqlServer
 trap 'kill $(jobs -p) 2>/dev/null' EXIT
-dotnet stubs/SqlServer/bin/Debug/net10.0/SqlServer.dll src/WebApplication2/App_Data/Task.sql &
-fastcgi-mono-server4 /applications=/:"$PWD/src/WebApplication2" /socket=tcp:127.0.0.1:9000 &
+dotnet stubs/SqlServer/bin/Debug/net10.0/SqlServer.dll src/MvcApplication1/App_Data/Task.sql &
+fastcgi-mono-server4 /applications=/:"$PWD/src/MvcApplication1" /socket=tcp:127.0.0.1:9000 &
 nginx -p "$PWD/" -c nginx.conf &
 for i in $(seq 60); do
     curl -sf http://127.0.0.1:8080/DateHandle/SelectData.ashx >/dev/null && break

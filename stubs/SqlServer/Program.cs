@@ -1,7 +1,7 @@
 // Stand-in for Microsoft SQL Server, which can't be had here. It speaks the part of TDS 7.4 that
 // Mono's SqlClient uses (pre-login, login, SQL batch, RPC sp_executesql with nvarchar parameters)
 // on 127.0.0.1:1433 and runs each statement on one in-memory SQLite database.
-// Start: dotnet run --project stubs/SqlServer -- src/WebApplication2/App_Data/Task.sql
+// Start: dotnet run --project stubs/SqlServer -- src/MvcApplication1/App_Data/Task.sql
 using System;
 using System.Globalization;
 using System.IO;
