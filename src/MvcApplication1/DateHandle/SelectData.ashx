@@ -1,1 +1,1 @@
-<%@ WebHandler Language="C#" CodeBehind="SelectData.ashx.cs" Class="MvcApplication1.DateHandle.ViewData" %>
+<%@ WebHandler Language="C#" CodeBehind="SelectData.ashx.cs" Class="MvcApplication1.DateHandle.SelectData" %>

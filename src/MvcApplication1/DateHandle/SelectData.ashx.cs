@@ -13,7 +13,7 @@ namespace MvcApplication1.DateHandle
     /// <summary>
     /// SelectData 的摘要说明
     /// </summary>
-    public class ViewData : IHttpHandler 
+    public class SelectData : IHttpHandler 
     {
         public void ProcessRequest(HttpContext context)
         {
