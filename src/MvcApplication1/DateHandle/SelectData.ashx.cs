@@ -21,22 +21,22 @@ namespace MvcApplication1.DateHandle
             string sqlStr = "SELECT * FROM Task";
             var model = sqlhelper.GetData(sqlStr);
             var jsonSerialize = new JavaScriptSerializer();
-            List<Dictionary<string, object>> kcList = new List<Dictionary<string, object>>();
+            List<Dictionary<string, object>> taskList = new List<Dictionary<string, object>>();
             if (model != null) {
-                foreach (var kc in model)
+                foreach (var task in model)
                 {
                     var dict = new Dictionary<string, object>();
-                    dict.Add("id", kc.ID);
-                    dict.Add("title", kc.Name);
-                    dict.Add("start", ReturnDate(kc.StartDate));
-                    dict.Add("end", ReturnDate(kc.EndDate));
-                    dict.Add("fullname", kc.Name);
+                    dict.Add("id", task.ID);
+                    dict.Add("title", task.Name);
+                    dict.Add("start", ReturnDate(task.StartDate));
+                    dict.Add("end", ReturnDate(task.EndDate));
+                    dict.Add("fullname", task.Name);
                     dict.Add("allDay", false);
-                    kcList.Add(dict);
+                    taskList.Add(dict);
                 }
            }
 
-            context.Response.Write(jsonSerialize.Serialize(kcList));
+            context.Response.Write(jsonSerialize.Serialize(taskList));
         }
 
         //处理时间样式
