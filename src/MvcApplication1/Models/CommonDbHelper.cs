@@ -9,7 +9,7 @@ namespace MvcApplication1.Models
     public class CommonDbHelper
     {
         private string connectionString;
-        public string ConntionString
+        public string ConnectionString
         {
             get { return connectionString; }
             set { connectionString = value; }
@@ -22,7 +22,7 @@ namespace MvcApplication1.Models
 
         public DataTable ExecuteQuery(String sqlString)
         {
-            using (IDbConnection connection = new SqlConnection(ConntionString))
+            using (IDbConnection connection = new SqlConnection(ConnectionString))
             {
                 DataSet dataSet = new DataSet();
                 try
