@@ -18,13 +18,12 @@ namespace MvcApplication1.Models
             }
             else {
                 IList<Tentity> entityList = new List<Tentity>(dt.Rows.Count);
-                Type tentityType = typeof(Tentity);
                 string propertyName = "";
                 foreach (DataRow dr in dt.Rows)
                 {
                     Tentity entity = new Tentity();
-                    PropertyInfo[] proertyList = entity.GetType().GetProperties();
-                    foreach (PropertyInfo pi in proertyList)
+                    PropertyInfo[] propertyList = entity.GetType().GetProperties();
+                    foreach (PropertyInfo pi in propertyList)
                     {
                         propertyName = pi.Name;
                         if (dt.Columns.Contains(propertyName))
